@@ -1,0 +1,6 @@
+namespace WindowsWidgets.Standard.Common.Models.Extension.Interfaces
+{
+    public interface ISkinExtensionCatalog : ICoreExtensionCatalog
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace WindowsWidgets.Standard.Common.Models.Services.Interfaces
+{
+    public interface ILoadingAnimationService
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace WindowsWidgets.Standard.Core.Models.Extension.Interfaces
+{
+    public interface IInternalExtensionService
+    {
+        IAddOn GetInternalAddOn();
+    }
+}

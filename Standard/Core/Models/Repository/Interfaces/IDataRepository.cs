@@ -1,0 +1,6 @@
+namespace WindowsWidgets.Standard.Core.Models.Repository.Interfaces
+{
+    public interface IDataRepository
+    {
+    }
+}
