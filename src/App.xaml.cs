@@ -16,6 +16,7 @@ using WindowsWidgets.Standard.Common.Models.Services.Interfaces;
 using WindowsWidgets.Standard.Core.Models.Core.Interfaces;
 using WindowsWidgets.Standard.Core.Models.Extension.Interfaces;
 using WindowsWidgets.Standard.Core.Models.Repository.Interfaces;
+using WindowsWidgets.Standard.Core.Models.Services.Interfaces;
 using WindowsWidgets.Standard.Core.ViewModels.Pages.MainPages;
 using WindowsWidgets.Standard.Repository.Main.Models.DAL.WindowsWidgets.Contexts.Interfaces;
 using WindowsWidgets.Standard.Repository.Maps.Interfaces;
@@ -31,6 +32,11 @@ namespace WindowsWidgets.WPF.Core
         private IUnityContainer UnityContainer;
 
         private CancellationTokenSource HostServerSource = new CancellationTokenSource();
+
+        /// <summary>
+        /// Kept for the life of the app: the UWP XAML framework that add-on logos are made with.
+        /// </summary>
+        private global::Windows.UI.Xaml.Hosting.WindowsXamlManager XamlManager;
 
         /// <summary>
         /// Runs in order: single-instance check, container setup, IPC server, add-on loading, save
@@ -117,6 +123,8 @@ namespace WindowsWidgets.WPF.Core
                 await UnityContainer.Resolve<IHostIPCServer>().CreateServer();
             });
 
+            XamlManager = global::Windows.UI.Xaml.Hosting.WindowsXamlManager.InitializeForCurrentThread();
+
             // The load is started but not awaited. The completion handler is attached on the next
             // line, so a load that finishes first would not raise it here.
             UnityContainer.Resolve<IAppAddOnManager>().InitializeAndEquipAddOnsAsync(Current.Dispatcher);
@@ -137,6 +145,7 @@ namespace WindowsWidgets.WPF.Core
             if (UnityContainer.Resolve<IApplicationSettings>().IsFirstRun)
             {
                 UnityContainer.Resolve<IApplicationService>().ShowMainWindow();
+                UnityContainer.Resolve<IApplicationSettings>().IsFirstRun = false;
             }
             else
             {
@@ -145,12 +154,14 @@ namespace WindowsWidgets.WPF.Core
         }
 
         /// <summary>
-        /// The database is seeded before saved state is loaded, so loading has tables to read.
-        /// Store add-ons and the change log follow after that.
+        /// The database is seeded before saved state is loaded, so loading has tables to read, and
+        /// widgets of the earlier version are brought in before they load. Store add-ons and the
+        /// change log follow after that.
         /// </summary>
         private async void App_OnAddOnLoadComplete()
         {
             UnityContainer.Resolve<IWidgetRepository>().SeedDb();
+            UnityContainer.Resolve<IMigrationService>().TryMigrate(false);
             UnityContainer.Resolve<ISaveService>().ExecuteLoad();
             await UnityContainer.Resolve<IStoreService>().LoadAddOns();
             await UnityContainer.Resolve<INotificationService>().CheckSeenChangeLog();

@@ -13,12 +13,13 @@ namespace WindowsWidgets.WPF.Core.Views
         }
 
         /// <summary>
-        /// Closing is always cancelled, so the window is never closed from its frame and the
-        /// instance stays registered for reuse.
+        /// Closing is always cancelled and the window hides instead, so the instance stays
+        /// registered for reuse.
         /// </summary>
         private void Window_Closing(object sender, CancelEventArgs e)
         {
             e.Cancel = true;
+            Hide();
         }
     }
 }

@@ -5,7 +5,6 @@ using Windows.Services.Store;
 using Unity;
 using WindowsWidgets.Standard.Common.Models.Services.Interfaces;
 using Windows.ApplicationModel;
-using WindowsWidgets.Standard.Common.Models.Store;
 
 namespace WindowsWidgets.WPF.Core.Views
 {

@@ -10,6 +10,7 @@ using WindowsWidgets.Standard.Core.Models.Repository.Core;
 using WindowsWidgets.Standard.Core.Models.Repository.Interfaces;
 using WindowsWidgets.Standard.Repository.Main.Models.DAL.WindowsWidgets.Contexts.Interfaces;
 using WindowsWidgets.Standard.Repository.Main.Models.DAL.WindowsWidgets.Queries.Interfaces;
+using WindowsWidgets.WPF.Core.Models.Repository.Validation;
 
 using Unity;
 
@@ -145,6 +146,11 @@ namespace WindowsWidgets.WPF.Core.Models.Repository
         public void ReloadInstance(string catalogId)
         {
             lock (locker) {
+                // The reverse of UnloadInstance: the widget's disabled instances that still pass
+                // the load checks are launched, and InsertInstance enables their records again.
+                var validation = UnityContainer.Resolve<LoadWidgetLaunchValidation>();
+                WidgetRepository.GetQuery<IExtensionInstanceQuery>().GetAll(catalogId, false).Where(e => e.WidgetCatalogId == catalogId)
+                    .Select(e => validation.Validate(e)).Where(o => !o.IsError).ToList().ForEach(o => InsertInstance(o, false));
             }
         }
 

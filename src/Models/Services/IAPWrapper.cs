@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using Windows.Networking.PushNotifications;
 using Windows.Services.Store;
 using GalaSoft.MvvmLight.Messaging;
+using WinRT;
 
 namespace WindowsWidgets.WPF.Core.Models.Services
 {
@@ -132,13 +133,13 @@ namespace WindowsWidgets.WPF.Core.Models.Services
         /// </summary>
         public async Task<IReadOnlyDictionary<string, StoreLicense>> GetUserAddOns()
         {
-            ((IInitializeWithWindow)storeContext).Initialize(Process.GetCurrentProcess().MainWindowHandle);
+            storeContext.As<IInitializeWithWindow>().Initialize(Process.GetCurrentProcess().MainWindowHandle);
             StoreAppLicense storeAppLicense = await storeContext.GetAppLicenseAsync();
             return storeAppLicense.AddOnLicenses;
         }
         public async Task<IEnumerable<StoreProduct>> GetStoreAddOns()
         {
-            ((IInitializeWithWindow)storeContext).Initialize(Process.GetCurrentProcess().MainWindowHandle);
+            storeContext.As<IInitializeWithWindow>().Initialize(Process.GetCurrentProcess().MainWindowHandle);
             // Specify the kinds of add-ons to retrieve.
             List<string> filterList = new List<string>(new string[] { "Durable" });
 
@@ -163,7 +164,7 @@ namespace WindowsWidgets.WPF.Core.Models.Services
         private async Task PurchaseAsync(string productID)
         {
             string storeID = GetStoreID(productID);
-            ((IInitializeWithWindow)storeContext).Initialize(Process.GetCurrentProcess().MainWindowHandle);
+            storeContext.As<IInitializeWithWindow>().Initialize(Process.GetCurrentProcess().MainWindowHandle);
             StorePurchaseResult result = await storeContext.RequestPurchaseAsync(storeID);
             if (result.ExtendedError != null)
             {
@@ -196,7 +197,7 @@ namespace WindowsWidgets.WPF.Core.Models.Services
 
         private async Task LaunchFeedback()
         {
-            ((IInitializeWithWindow)storeContext).Initialize(Process.GetCurrentProcess().Handle);
+            storeContext.As<IInitializeWithWindow>().Initialize(Process.GetCurrentProcess().Handle);
             PushNotificationChannel currentChannel
                = await PushNotificationChannelManager
                .CreatePushNotificationChannelForApplicationAsync();

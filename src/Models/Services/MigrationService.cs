@@ -10,7 +10,7 @@ using WindowsWidgets.Standard.Common.Models.Services.Interfaces;
 using WindowsWidgets.Standard.Repository.Main.Models.BLL.WindowsWidgets.Entities;
 using WindowsWidgets.Standard.Repository.Main.Models.DAL.WindowsWidgets.Contexts.Interfaces;
 using WindowsWidgets.Standard.Repository.Main.Models.DAL.WindowsWidgets.Queries.Interfaces;
-using WindowsWidgets.WPF.Core.Models.Static;
+using WindowsWidgets.Standard.Common.Utilities.Helpers;
 using Windows.Storage;
 
 namespace WindowsWidgets.WPF.Core.Models.Services
@@ -110,7 +110,7 @@ namespace WindowsWidgets.WPF.Core.Models.Services
             if (File.Exists(path))
             {
                 string text = File.ReadAllText(path);
-                string raw = HashFunction.Decrypt(text);
+                string raw = BasicHashFunction.Decrypt(text);
                 JObject jObject = JObject.Parse(raw);
                 // The file uses Json.NET's "$values" wrapping for typed collections. Each element
                 // has a "$type" string, which is matched exactly against the cases below.
@@ -150,7 +150,7 @@ namespace WindowsWidgets.WPF.Core.Models.Services
             if (File.Exists(path))
             {
                 string text = File.ReadAllText(path);
-                string raw = HashFunction.Decrypt(text);
+                string raw = BasicHashFunction.Decrypt(text);
                 JObject jObject = JObject.Parse(raw);
                 JToken jToken = jObject["WidgetViewModels"]["$values"];
                 // SkinType is optional. If it is missing or not an int, skinType keeps its

@@ -2,7 +2,6 @@ using Unity;
 using WindowsWidgets.Standard.Common.Models.Controls.Entities.Dialog;
 using WindowsWidgets.Standard.Common.Models.Core.Enumerators;
 using WindowsWidgets.Standard.Common.Models.Services.Interfaces;
-using WindowsWidgets.Standard.Common.Utilities.Constants;
 using WindowsWidgets.Standard.Core.Models.Repository.Core;
 using WindowsWidgets.Standard.Core.ViewModels.Pages.PopupPages.Dialogs;
 using WindowsWidgets.Standard.Repository.Main.Models.BLL.WindowsWidgets.Entities;
@@ -12,7 +11,6 @@ using System.Linq;
 using WindowsWidgets.Standard.Repository.Main.Models.DAL.WindowsWidgets.Queries.Interfaces;
 using WindowsWidgets.Standard.Core.Models.Repository.Interfaces;
 using System.Collections.Generic;
-using WindowsWidgets.Standard.Core.Models.Parameter;
 using WindowsWidgets.Standard.Core.Models.Core.Interfaces;
 using System.Threading.Tasks;
 

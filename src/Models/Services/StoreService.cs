@@ -1,4 +1,3 @@
-using Microsoft.Toolkit.Wpf.UI.XamlHost;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
@@ -12,6 +11,7 @@ using WindowsWidgets.Standard.Common.Models.Services.Interfaces;
 using WindowsWidgets.Standard.Core.Models.Core.Interfaces;
 using GalaSoft.MvvmLight.Messaging;
 using System.Windows.Interop;
+using WinRT;
 
 namespace WindowsWidgets.WPF.Core.Models.Services
 {
@@ -106,13 +106,13 @@ namespace WindowsWidgets.WPF.Core.Models.Services
         /// </summary>
         public async Task<IReadOnlyDictionary<string, StoreLicense>> GetUserAddOns()
         {
-            ((IInitializeWithWindow)StoreContext).Initialize(new WindowInteropHelper(UnityContainer.Resolve<App>().MainWindow).Handle);
+            StoreContext.As<IAPWrapper.IInitializeWithWindow>().Initialize(new WindowInteropHelper(UnityContainer.Resolve<App>().MainWindow).Handle);
             return (await StoreContext.GetAppLicenseAsync()).AddOnLicenses;
         }
 
         public async Task<IEnumerable<StoreProduct>> GetStoreAddOns()
         {
-            ((IInitializeWithWindow)StoreContext).Initialize(new WindowInteropHelper(UnityContainer.Resolve<App>().MainWindow).Handle);
+            StoreContext.As<IAPWrapper.IInitializeWithWindow>().Initialize(new WindowInteropHelper(UnityContainer.Resolve<App>().MainWindow).Handle);
 
             // Only these product kinds are fetched, so add-ons of any other kind never appear in
             // StoreAddOnItems.
@@ -122,7 +122,7 @@ namespace WindowsWidgets.WPF.Core.Models.Services
 
         public async Task<bool> ShowRatingReviewDialog()
         {
-            ((IInitializeWithWindow)StoreContext).Initialize(new WindowInteropHelper(UnityContainer.Resolve<App>().MainWindow).Handle);
+            StoreContext.As<IAPWrapper.IInitializeWithWindow>().Initialize(new WindowInteropHelper(UnityContainer.Resolve<App>().MainWindow).Handle);
 
             // Request kind 16 through StoreRequestHelper asks the store to show the rating and
             // review prompt; the reply is a JSON text.
@@ -156,7 +156,7 @@ namespace WindowsWidgets.WPF.Core.Models.Services
         private async Task PurchaseAsync(string productID)
         {
             string storeID = GetStoreID(productID);
-            ((IInitializeWithWindow)StoreContext).Initialize(new WindowInteropHelper(UnityContainer.Resolve<App>().MainWindow).Handle);
+            StoreContext.As<IAPWrapper.IInitializeWithWindow>().Initialize(new WindowInteropHelper(UnityContainer.Resolve<App>().MainWindow).Handle);
 
             StorePurchaseResult result = await StoreContext.RequestPurchaseAsync(storeID);
             if (result.ExtendedError != null)
