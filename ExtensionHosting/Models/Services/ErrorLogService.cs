@@ -82,7 +82,6 @@ namespace ExtensionHosting.Models.Services
                 var path = Path.Combine(folder, CommonConstants.LogDisplayName + ".log");
                 lock (FileLock)
                 {
-                    Directory.CreateDirectory(folder);
                     File.AppendAllText(path, line + Environment.NewLine);
                 }
             }

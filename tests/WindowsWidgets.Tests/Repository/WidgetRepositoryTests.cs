@@ -1,38 +1,25 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Unity;
 using WindowsWidgets.Standard.Repository.Main.Models.BLL.WindowsWidgets.Entities;
-using WindowsWidgets.Standard.Repository.Main.Models.DAL.WindowsWidgets.Contexts;
 using WindowsWidgets.Standard.Repository.Main.Models.DAL.WindowsWidgets.Contexts.Interfaces;
 using WindowsWidgets.Standard.Repository.Main.Models.DAL.WindowsWidgets.Queries.Interfaces;
-using WindowsWidgets.Standard.Repository.Maps;
-using WindowsWidgets.Standard.Repository.Maps.Interfaces;
+using WindowsWidgets.Tests.Support;
 using Xunit;
 
 namespace WindowsWidgets.Tests.Repository
 {
     /// <summary>
-    /// The widget data store on a SQLite file in a temporary folder.
+    /// The widget data store on a SQLite file in a temporary folder, as the launcher registers it.
     /// </summary>
     public sealed class WidgetRepositoryTests : IDisposable
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "widgetdb-" + Guid.NewGuid().ToString("N"));
-        private readonly UnityContainer container = new UnityContainer();
-        private readonly IWidgetRepository repository;
+        private readonly LauncherContainer launcher = new LauncherContainer();
 
-        public WidgetRepositoryTests()
-        {
-            Directory.CreateDirectory(folder);
-            container.RegisterSingleton<IMapping, Mapping>();
-            repository = new WidgetRepository(container, "Data Source=" + Path.Combine(folder, "WidgetData.db"));
-            repository.SeedDb();
-        }
+        private IExtensionInstanceQuery Instances => launcher.Instances;
 
-        private IExtensionInstanceQuery Instances => repository.GetQuery<IExtensionInstanceQuery>();
-
-        private IKeyValueSettingQuery Settings => repository.GetQuery<IKeyValueSettingQuery>();
+        private IKeyValueSettingQuery Settings => launcher.Settings;
 
         private ExtensionInstance Add(string widget, string skin, bool isEnabled = true)
         {
@@ -41,12 +28,7 @@ namespace WindowsWidgets.Tests.Repository
             return instance;
         }
 
-        public void Dispose()
-        {
-            ((IDisposable)repository).Dispose();
-            Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
-            try { Directory.Delete(folder, true); } catch (IOException) { }
-        }
+        public void Dispose() => launcher.Dispose();
 
         [Fact]
         public void GetAll_FiltersByEnabledAndCatalog_AndCountsAllRecordsOfAWidget()
@@ -113,7 +95,7 @@ namespace WindowsWidgets.Tests.Repository
             Assert.InRange(review - DateTimeOffset.UtcNow, TimeSpan.FromDays(13.9), TimeSpan.FromDays(14.1));
 
             Settings.UpdateSetting("MigratedFromv3", "true");
-            repository.SeedDb();
+            launcher.Container.Resolve<IWidgetRepository>().SeedDb();
             Assert.Equal("true", Settings.GetSettingValue("MigratedFromv3"));
             Assert.Equal("3.3.39.0", Settings.GetSettingValue("SeenChangeLogVersion"));
         }

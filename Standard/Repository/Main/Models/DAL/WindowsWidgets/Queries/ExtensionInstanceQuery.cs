@@ -34,13 +34,13 @@ namespace WindowsWidgets.Standard.Repository.Main.Models.DAL.WindowsWidgets.Quer
         #region Public Methods
 
         /// <summary>
-        /// Stores a copy of the instance, so the caller's object stays untracked.
+        /// Stores the instance; the context that tracked it is gone when the call returns.
         /// </summary>
         /// <param name="extensionInstance"></param>
         public void AddInstance(ExtensionInstance extensionInstance)
         {
             WidgetRepository.Execute(context => {
-                context.ExtensionInstances.Add(Copy(extensionInstance));
+                context.ExtensionInstances.Add(extensionInstance);
                 return context.SaveChanges();
             });
         }
@@ -144,18 +144,6 @@ namespace WindowsWidgets.Standard.Repository.Main.Models.DAL.WindowsWidgets.Quer
                 change(context, instance);
                 return context.SaveChanges();
             });
-        }
-
-        private static ExtensionInstance Copy(ExtensionInstance e)
-        {
-            return new ExtensionInstance {
-                Id = e.Id,
-                WidgetCatalogId = e.WidgetCatalogId,
-                SkinCatalogId = e.SkinCatalogId,
-                WidgetData = e.WidgetData,
-                SkinData = e.SkinData,
-                IsEnabled = e.IsEnabled
-            };
         }
 
         #endregion Private Methods
