@@ -1,12 +1,9 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using ExtensionHosting.Models.IPC.Interfaces;
-using ExtensionHosting.Models.IPC.Server;
 using Unity;
 using WindowsWidgets.Standard.Common.Models.Controls.Entities.Dialog;
 using WindowsWidgets.Standard.Common.Models.Core.Enumerators;
@@ -28,7 +25,6 @@ namespace WindowsWidgets.Tests.Extension
     public class ExtensionControllerTests : IDisposable
     {
         private readonly LauncherContainer launcher = new LauncherContainer();
-        private readonly List<IHostIPCServer> servers = new List<IHostIPCServer>();
         private readonly string widgetFolder;
         private readonly WidgetExtensionCatalog clock = new WidgetExtensionCatalog { GuidIdentifier = "clock", DisplayName = "Clock", Version = "1.0.0", MaximumInstances = 2, FileName = "clock.sh" };
         private readonly SkinExtensionCatalog light = new SkinExtensionCatalog { GuidIdentifier = "light", FileName = "light.xaml", PackageFamilyName = "Skins_a" };
@@ -64,20 +60,6 @@ namespace WindowsWidgets.Tests.Extension
             var instance = new ExtensionInstance { WidgetCatalogId = widgetCatalogId, SkinCatalogId = skinCatalogId, WidgetData = "{\"Note\":\"old\"}", SkinData = "{}", IsEnabled = isEnabled };
             launcher.Instances.AddInstance(instance);
             return instance;
-        }
-
-        /// <summary>
-        /// Serves IWidgetFunctions on the instance's endpoint, as the widget process does.
-        /// </summary>
-        private TestWidget Serve(ExtensionInstance instance, string saveableData = "")
-        {
-            var widget = new TestWidget { SaveableData = saveableData };
-            var widgetContainer = launcher.Container.CreateChildContainer();
-            widgetContainer.RegisterInstance<IWidgetFunctions>(widget);
-            var server = new HostIPCServer<IWidgetFunctions>(widgetContainer, instance.Id.ToString());
-            servers.Add(server);
-            _ = server.CreateServer();
-            return widget;
         }
 
         private static void WaitFor(Func<bool> condition)
@@ -125,8 +107,8 @@ namespace WindowsWidgets.Tests.Extension
         {
             var saved = Store("clock");
             var silent = Store("clock");
-            Serve(saved, "{\"Note\":\"new\"}");
-            Serve(silent, " ");
+            launcher.ServeWidget(saved.Id.ToString(), "{\"Note\":\"new\"}");
+            launcher.ServeWidget(silent.Id.ToString(), " ");
 
             await SaveService.ExecuteSave();
 
@@ -139,8 +121,8 @@ namespace WindowsWidgets.Tests.Extension
         {
             var first = Store("clock");
             var second = Store("clock");
-            var firstWidget = Serve(first);
-            var secondWidget = Serve(second);
+            var firstWidget = launcher.ServeWidget(first.Id.ToString());
+            var secondWidget = launcher.ServeWidget(second.Id.ToString());
 
             ExtensionRepository.ApplyAllSkin("dark", "{\"Opacity\":\"1\"}");
             ExtensionRepository.ApplySingleSkin(second.Id.ToString(), "light", "{\"Opacity\":\"0.5\"}");
@@ -156,8 +138,8 @@ namespace WindowsWidgets.Tests.Extension
         {
             var clockInstance = Store("clock", skinCatalogId: "dark");
             var otherWidget = Store("notes", skinCatalogId: "dark");
-            var clockWidget = Serve(clockInstance);
-            var otherWidgetServer = Serve(otherWidget);
+            var clockWidget = launcher.ServeWidget(clockInstance.Id.ToString());
+            var otherWidgetServer = launcher.ServeWidget(otherWidget.Id.ToString());
 
             ExtensionRepository.DeleteInstance("clock");
             ExtensionRepository.DeleteInstance("dark");
@@ -172,7 +154,7 @@ namespace WindowsWidgets.Tests.Extension
         public void UnloadingDisablesAndExitsWidgetsAndReloadingRelaunchesThem()
         {
             var instance = Store("clock");
-            var widget = Serve(instance);
+            var widget = launcher.ServeWidget(instance.Id.ToString());
 
             ExtensionRepository.UnloadInstance("clock");
 
@@ -187,27 +169,7 @@ namespace WindowsWidgets.Tests.Extension
 
         public void Dispose()
         {
-            servers.ForEach(server => server.TerminateServer());
             launcher.Dispose();
-        }
-
-        private class TestWidget : IWidgetFunctions
-        {
-            public string SaveableData { get; set; }
-
-            public ConcurrentQueue<string> Calls { get; } = new ConcurrentQueue<string>();
-
-            public void ApplySkin(string skinFile, string skinData) => Calls.Enqueue($"ApplySkin {skinFile} {skinData}");
-
-            public void SetWindowPosition(int left, int top) => Calls.Enqueue($"SetWindowPosition {left} {top}");
-
-            public void SetWindowTopMost(bool topMost) => Calls.Enqueue($"SetWindowTopMost {topMost}");
-
-            public void SetWindowForeground() => Calls.Enqueue("SetWindowForeground");
-
-            public string GetSaveableData() => SaveableData;
-
-            public void Exit() => Calls.Enqueue("Exit");
         }
     }
 }

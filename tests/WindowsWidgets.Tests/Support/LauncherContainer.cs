@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using ExtensionHosting.Models.IPC.Client;
 using ExtensionHosting.Models.IPC.Interfaces;
+using ExtensionHosting.Models.IPC.Server;
 using ExtensionHosting.Models.Services;
 using Unity;
 using Windows.ApplicationModel.AppExtensions;
@@ -31,6 +33,8 @@ namespace WindowsWidgets.Tests.Support
     /// </summary>
     public sealed class LauncherContainer : IDisposable
     {
+        private readonly List<IHostIPCServer> servers = new List<IHostIPCServer>();
+
         public LauncherContainer()
         {
             Folder = Path.Combine(Path.GetTempPath(), "widgets-" + Guid.NewGuid().ToString("N"));
@@ -84,8 +88,23 @@ namespace WindowsWidgets.Tests.Support
             return addOn;
         }
 
+        /// <summary>
+        /// Serves IWidgetFunctions on the endpoint, as a widget process does on its instance id.
+        /// </summary>
+        public TestWidget ServeWidget(string endpoint, string saveableData = "")
+        {
+            var widget = new TestWidget { SaveableData = saveableData };
+            var widgetContainer = Container.CreateChildContainer();
+            widgetContainer.RegisterInstance<IWidgetFunctions>(widget);
+            var server = new HostIPCServer<IWidgetFunctions>(widgetContainer, endpoint);
+            servers.Add(server);
+            _ = server.CreateServer();
+            return widget;
+        }
+
         public void Dispose()
         {
+            servers.ForEach(server => server.TerminateServer());
             Container.Dispose();
             Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
             try { Directory.Delete(Folder, true); } catch (IOException) { }
@@ -110,6 +129,28 @@ namespace WindowsWidgets.Tests.Support
         public void Unload()
         {
         }
+    }
+
+    /// <summary>
+    /// A widget process's IWidgetFunctions that records the calls it gets.
+    /// </summary>
+    public class TestWidget : IWidgetFunctions
+    {
+        public string SaveableData { get; set; }
+
+        public ConcurrentQueue<string> Calls { get; } = new ConcurrentQueue<string>();
+
+        public void ApplySkin(string skinFile, string skinData) => Calls.Enqueue($"ApplySkin {skinFile} {skinData}");
+
+        public void SetWindowPosition(int left, int top) => Calls.Enqueue($"SetWindowPosition {left} {top}");
+
+        public void SetWindowTopMost(bool topMost) => Calls.Enqueue($"SetWindowTopMost {topMost}");
+
+        public void SetWindowForeground() => Calls.Enqueue("SetWindowForeground");
+
+        public string GetSaveableData() => SaveableData;
+
+        public void Exit() => Calls.Enqueue("Exit");
     }
 
     public class RecordingErrorLog : IErrorLogService

@@ -71,7 +71,9 @@ namespace ExtensionHosting.Models.IPC.Client
                 using (var cancellation = new CancellationTokenSource(timeout))
                 using (var pipe = new NamedPipeClientStream(".", endpoint, PipeDirection.InOut, PipeOptions.Asynchronous))
                 {
-                    await pipe.ConnectAsync(cancellation.Token);
+                    // Connecting blocks a thread until the other side serves or the limit passes: a
+                    // thread of its own keeps calls to absent widgets from using up the thread pool.
+                    await Task.Factory.StartNew(() => pipe.Connect(timeout), TaskCreationOptions.LongRunning);
                     using (var rpc = JsonRpc.Attach(pipe))
                     {
                         // WaitAsync ends the wait at the limit even when the other side never answers.
