@@ -52,7 +52,7 @@ namespace WindowsWidgets.Tests.ExtensionHosting
         public void ErrorLogKeepsTheExceptionAndShowsTheDialogMessage()
         {
             var container = new UnityContainer();
-            var name = "WidgetLauncherTests-" + Guid.NewGuid().ToString("N");
+            var name = "WindowsWidgetsTests-" + Guid.NewGuid().ToString("N");
             container.RegisterInstance<ICommonConstants>(new CommonConstants { LogDisplayName = name });
             container.RegisterSingleton<IDialogService, DialogService>();
             string shownTitle = null;

@@ -44,11 +44,11 @@ namespace WindowsWidgets.Tests.Support
             {
                 ShadowCopyPath = Path.Combine(Folder, "ShadowPlugins"),
                 PackageVersion = "3.4.0",
-                PackageFamilyName = "WidgetLauncher_test"
+                PackageFamilyName = "WindowsWidgets_test"
             });
             Container.RegisterInstance<ICommonConstants>(new CommonConstants
             {
-                LogDisplayName = "WidgetLauncherTests",
+                LogDisplayName = "WindowsWidgetsTests",
                 ExtensionVersion = "1.0.0",
                 CommonHostEndpoint = "host-" + Guid.NewGuid().ToString("N"),
                 SupportedNetVersions = new string[] { "netcoreapp3.0" }
