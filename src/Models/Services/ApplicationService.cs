@@ -69,7 +69,7 @@ namespace WindowsWidgets.WPF.Core.Models.Services
         {
             // The new instance is started before shutdown so the process exits only after its
             // replacement launches.
-            Process.Start(Application.ResourceAssembly.Location);
+            Process.Start(Environment.ProcessPath);
             await ShutdownApplication();
         }
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
 using Unity;
 using WindowsWidgets.Standard.Common.Models.Controls.Entities.Dialog;
@@ -51,7 +50,7 @@ namespace WindowsWidgets.Tests.Extension
         private string[] LaunchArguments(Guid id)
         {
             var file = Path.Combine(widgetFolder, id + ".args");
-            WaitFor(() => File.Exists(file));
+            LauncherContainer.WaitFor(() => File.Exists(file));
             return File.ReadAllLines(file);
         }
 
@@ -60,12 +59,6 @@ namespace WindowsWidgets.Tests.Extension
             var instance = new ExtensionInstance { WidgetCatalogId = widgetCatalogId, SkinCatalogId = skinCatalogId, WidgetData = "{\"Note\":\"old\"}", SkinData = "{}", IsEnabled = isEnabled };
             launcher.Instances.AddInstance(instance);
             return instance;
-        }
-
-        private static void WaitFor(Func<bool> condition)
-        {
-            for (int i = 0; i < 100 && !condition(); i++) Thread.Sleep(50);
-            Assert.True(condition());
         }
 
         [Fact]
@@ -127,8 +120,8 @@ namespace WindowsWidgets.Tests.Extension
             ExtensionRepository.ApplyAllSkin("dark", "{\"Opacity\":\"1\"}");
             ExtensionRepository.ApplySingleSkin(second.Id.ToString(), "light", "{\"Opacity\":\"0.5\"}");
 
-            WaitFor(() => firstWidget.Calls.Contains($"ApplySkin {Path.Combine(launcher.Folder, "Dark", "dark.xaml")} {{\"Opacity\":\"1\"}}"));
-            WaitFor(() => secondWidget.Calls.Contains($"ApplySkin {Path.Combine(widgetFolder, "light.xaml")} {{\"Opacity\":\"0.5\"}}"));
+            LauncherContainer.WaitFor(() => firstWidget.Calls.Contains($"ApplySkin {Path.Combine(launcher.Folder, "Dark", "dark.xaml")} {{\"Opacity\":\"1\"}}"));
+            LauncherContainer.WaitFor(() => secondWidget.Calls.Contains($"ApplySkin {Path.Combine(widgetFolder, "light.xaml")} {{\"Opacity\":\"0.5\"}}"));
             Assert.Equal("dark", launcher.Instances.FindInstance(first.Id).SkinCatalogId);
             Assert.Equal("{\"Opacity\":\"0.5\"}", launcher.Instances.FindInstance(second.Id).SkinData);
         }
@@ -144,9 +137,9 @@ namespace WindowsWidgets.Tests.Extension
             ExtensionRepository.DeleteInstance("clock");
             ExtensionRepository.DeleteInstance("dark");
 
-            WaitFor(() => clockWidget.Calls.Contains("Exit"));
+            LauncherContainer.WaitFor(() => clockWidget.Calls.Contains("Exit"));
             Assert.Null(launcher.Instances.FindInstance(clockInstance.Id));
-            WaitFor(() => otherWidgetServer.Calls.Contains($"ApplySkin {Path.Combine(widgetFolder, "light.xaml")} "));
+            LauncherContainer.WaitFor(() => otherWidgetServer.Calls.Contains($"ApplySkin {Path.Combine(widgetFolder, "light.xaml")} "));
             Assert.NotNull(launcher.Instances.FindInstance(otherWidget.Id));
         }
 
@@ -158,7 +151,7 @@ namespace WindowsWidgets.Tests.Extension
 
             ExtensionRepository.UnloadInstance("clock");
 
-            WaitFor(() => widget.Calls.Contains("Exit"));
+            LauncherContainer.WaitFor(() => widget.Calls.Contains("Exit"));
             Assert.False(launcher.Instances.FindInstance(instance.Id).IsEnabled);
 
             ExtensionRepository.ReloadInstance("clock");

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using ExtensionHosting.Models.IPC.Client;
 using ExtensionHosting.Models.IPC.Interfaces;
 using ExtensionHosting.Models.IPC.Server;
@@ -24,6 +25,7 @@ using WindowsWidgets.WPF.Core.Models.Extension;
 using WindowsWidgets.WPF.Core.Models.IPC;
 using WindowsWidgets.WPF.Core.Models.Repository;
 using WindowsWidgets.WPF.Core.Models.Services;
+using Xunit;
 
 namespace WindowsWidgets.Tests.Support
 {
@@ -55,6 +57,7 @@ namespace WindowsWidgets.Tests.Support
             });
             Container.RegisterInstance<IErrorLogService>(ErrorLog);
             Container.RegisterSingleton<IMapping, Mapping>();
+            Container.RegisterSingleton<IApplicationSettings, ApplicationSettings>();
             Container.RegisterSingleton<IDialogService, DialogService>();
             Container.RegisterSingleton<IFileService, FileService>();
             Container.RegisterSingleton<IExtensionController, ExtensionController>();
@@ -100,6 +103,15 @@ namespace WindowsWidgets.Tests.Support
             servers.Add(server);
             _ = server.CreateServer();
             return widget;
+        }
+
+        /// <summary>
+        /// Waits up to five seconds for what a call that is not awaited does.
+        /// </summary>
+        public static void WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 100 && !condition(); i++) Thread.Sleep(50);
+            Assert.True(condition());
         }
 
         public void Dispose()

@@ -19,8 +19,8 @@ using WindowsWidgets.Standard.Repository.Main.Models.BLL.WindowsWidgets.Entities
 namespace WindowsWidgets.Standard.Core.ViewModels.Pages.MainPages
 {
     /// <summary>
-    /// The main window: widgets to launch, skins to apply, installed add-ons, store add-ons, and
-    /// the dialog that the dialog service opens.
+    /// The main window: widgets to launch, skins to apply, installed add-ons, store add-ons, the
+    /// settings with the application actions, and the dialog that the dialog service opens.
     /// </summary>
     public class MainViewModel : AcrylicNavigationViewModelBase
     {
@@ -40,6 +40,11 @@ namespace WindowsWidgets.Standard.Core.ViewModels.Pages.MainPages
             PurchaseCommand = new RelayCommand<StoreProduct>(Purchase);
             ConfirmDialogCommand = new RelayCommand(() => CloseDialog(true));
             CancelDialogCommand = new RelayCommand(() => CloseDialog(false));
+            BringWidgetsToFrontCommand = new RelayCommand(() => ExtensionRepository.SetAllWindowForeground());
+            MoveWidgetsToTopLeftCommand = new RelayCommand(() => ExtensionRepository.SetAllWindowPosition(0, 0));
+            CloseAllWidgetsCommand = new RelayCommand(() => ExtensionRepository.CloseAll());
+            RestartCommand = new RelayCommand(() => ExitApplication(true));
+            ExitCommand = new RelayCommand(() => ExitApplication(false));
 
             DialogService.DialogOpened = OpenDialog;
 
@@ -71,6 +76,10 @@ namespace WindowsWidgets.Standard.Core.ViewModels.Pages.MainPages
         private IAppAddOnManager AppAddOnManager => UnityContainer.Resolve<IAppAddOnManager>();
 
         private IErrorLogService ErrorLogService => UnityContainer.Resolve<IErrorLogService>();
+
+        private IApplicationSettings ApplicationSettings => UnityContainer.Resolve<IApplicationSettings>();
+
+        private IApplicationService ApplicationService => UnityContainer.Resolve<IApplicationService>();
 
         #endregion
 
@@ -106,6 +115,26 @@ namespace WindowsWidgets.Standard.Core.ViewModels.Pages.MainPages
         public RelayCommand<IAddOn> RemoveAddOnCommand { get; }
 
         public RelayCommand<StoreProduct> PurchaseCommand { get; }
+
+        #endregion
+
+        #region Settings
+
+        public bool LaunchOnStartup { get => ApplicationSettings.LaunchOnStartup; set => ApplicationSettings.LaunchOnStartup = value; }
+
+        public bool WidgetsOnTop { get => ApplicationSettings.WidgetsOnTop; set => ApplicationSettings.WidgetsOnTop = value; }
+
+        public bool IsDeveloperMode { get => ApplicationSettings.IsDeveloperMode; set => ApplicationSettings.IsDeveloperMode = value; }
+
+        public RelayCommand BringWidgetsToFrontCommand { get; }
+
+        public RelayCommand MoveWidgetsToTopLeftCommand { get; }
+
+        public RelayCommand CloseAllWidgetsCommand { get; }
+
+        public RelayCommand RestartCommand { get; }
+
+        public RelayCommand ExitCommand { get; }
 
         #endregion
 
@@ -155,6 +184,31 @@ namespace WindowsWidgets.Standard.Core.ViewModels.Pages.MainPages
 
         private void Purchase(StoreProduct product)
             => StoreService.Purchase(product.InAppOfferToken);
+
+        /// <summary>
+        /// Saves the widgets' data and exits them first: their records stay, so they start again
+        /// at the next start.
+        /// </summary>
+        private async void ExitApplication(bool isRestart)
+        {
+            try
+            {
+                await SaveService.ExecuteSave();
+                await ExtensionRepository.ExitAll();
+                if (isRestart)
+                {
+                    ApplicationService.RestartApplication();
+                }
+                else
+                {
+                    await ApplicationService.ShutdownApplication();
+                }
+            }
+            catch (Exception ex)
+            {
+                ErrorLogService.LogException("MainViewModel", isRestart ? "RestartApplication" : "ShutdownApplication", ex);
+            }
+        }
 
         private async void LoadAddOns()
         {
