@@ -16,15 +16,14 @@ namespace WindowsWidgets.Tests.Views
     {
         private readonly LauncherContainer launcher = new LauncherContainer();
         private readonly MainViewModel main;
-        private readonly ExtensionInstance[] instances;
         private readonly TestWidget[] widgets;
 
         public SettingsTests()
         {
             main = launcher.Container.Resolve<MainViewModel>();
-            instances = Enumerable.Range(0, 2).Select(i => new ExtensionInstance { WidgetCatalogId = "clock", SkinCatalogId = "light" }).ToArray();
-            widgets = instances.Select(instance =>
+            widgets = Enumerable.Range(0, 2).Select(i =>
             {
+                var instance = new ExtensionInstance { WidgetCatalogId = "clock", SkinCatalogId = "light" };
                 launcher.Instances.AddInstance(instance);
                 return launcher.ServeWidget(instance.Id.ToString());
             }).ToArray();
