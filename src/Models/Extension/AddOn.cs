@@ -109,9 +109,9 @@ namespace WindowsWidgets.WPF.Core.Models.Extension
         {
             if (!(AppExtension is null))
             {
-                // Once loaded, a package whose status does not verify keeps its current flags; a
-                // package not yet loaded is marked loaded regardless of status.
-                if (!AppExtension.Package.Status.VerifyIsOK() && Loaded) return;
+                // A package whose status does not verify is not marked loaded and keeps its
+                // current flags.
+                if (!AppExtension.Package.Status.VerifyIsOK()) return;
             }
 
             Enabled = true;
@@ -143,9 +143,9 @@ namespace WindowsWidgets.WPF.Core.Models.Extension
                 {
                     if (!AppExtension.Package.Status.VerifyIsOK())
                     {
-                        // Offline is set only when the status fails verification and the package
-                        // is not itself flagged offline.
-                        if (!AppExtension.Package.Status.PackageOffline)
+                        // Offline is set only when the status fails verification because the
+                        // package is offline.
+                        if (AppExtension.Package.Status.PackageOffline)
                         {
                             Offline = true;
                         }

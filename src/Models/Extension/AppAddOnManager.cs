@@ -60,10 +60,9 @@ namespace WindowsWidgets.WPF.Core.Models.Extension
             try
             {
                 // Cleanup and processing run on the UI dispatcher because BitmapImage logos must
-                // be created on that thread; the awaited value is the DispatcherOperation, so
-                // exceptions thrown inside the async lambda after its first await are not caught
-                // by this try.
-                await dispatcher.BeginInvoke(async () =>
+                // be created on that thread; the lambda's own task is awaited too, so exceptions
+                // thrown inside it are caught by this try.
+                await await dispatcher.InvokeAsync(async () =>
                 {
                     //Clean up shadow copy extensions
                     foreach (var folder in FileService.GetSubFolders(ShadowCopyPath))
@@ -268,7 +267,7 @@ namespace WindowsWidgets.WPF.Core.Models.Extension
 
                     // The logo is requested at 1x1 as the smallest size; the platform picks the
                     // closest logo asset it has.
-                    var logoStream = (await ext.AppInfo.DisplayInfo.GetLogo(new Size(1, 1)).OpenReadAsync());
+                    using var logoStream = (await ext.AppInfo.DisplayInfo.GetLogo(new Size(1, 1)).OpenReadAsync());
                     var logo = new BitmapImage();
                     logo.SetSource(logoStream);
 

@@ -132,8 +132,9 @@ namespace WindowsWidgets.WPF.Core.Models.Repository
                     // Picks the first skin from a different package as the replacement, or null
                     // when no other skin package exists.
                     var skinCatalog = AddOnRepository.GetExtensionCatalogs<ISkinExtensionCatalog>().FirstOrDefault(p => p.PackageFamilyName != oldCatalog?.PackageFamilyName);
-                    // The replacement skin starts with empty skin data, and the stored skin id is
-                    // not updated here.
+                    // The replacement skin starts with empty skin data, and the record and the
+                    // window both get it.
+                    WidgetRepository.GetQuery<IExtensionInstanceQuery>().UpdateSkin(e.Id, skinCatalog?.GuidIdentifier, "");
                     ExtensionController.ApplySkin(e.Id, skinCatalog, "");
                 });
             }

@@ -56,8 +56,8 @@ namespace WindowsWidgets.WPF.Core.Models.Services
 
         public async Task LaunchSendEmail(string email, string subject, string body = "")
         {
-            // Subject and body are inserted unencoded; the app version is appended to the subject.
-            await Windows.System.Launcher.LaunchUriAsync(new Uri($@"mailto:{email}?subject={subject} {SaveRepository.Version}&body={body}"));
+            // Subject and body are escaped as URI data; the app version is appended to the subject.
+            await Windows.System.Launcher.LaunchUriAsync(new Uri($@"mailto:{email}?subject={Uri.EscapeDataString($"{subject} {SaveRepository.Version}")}&body={Uri.EscapeDataString(body)}"));
         }
 
         public async Task ShutdownApplication()

@@ -24,8 +24,8 @@ namespace WindowsWidgets.WPF.Core.Models.Services
         private IExtensionRepository ExtensionRepository => UnityContainer.Resolve<IExtensionRepository>();
 
         /// <summary>
-        /// Only one pending dialog result is tracked; opening a new window replaces it, so an
-        /// earlier awaiter only completes if its own handler fires first.
+        /// The result of the latest window, which CloseDialog completes; each window's own
+        /// buttons complete the result of the call that opened it.
         /// </summary>
         private TaskCompletionSource<bool> clickWaitTask;
 
@@ -41,7 +41,7 @@ namespace WindowsWidgets.WPF.Core.Models.Services
         // Skin Widget
         public async Task<bool> ShowSkinSettingsWindow(string extensionIdentifier, IWidgetExtensionCatalog widgetExtensionCatalog, ISkinExtensionCatalog skinExtensionCatalog, string skinData = "")
         {
-            clickWaitTask = new TaskCompletionSource<bool>();
+            var windowWaitTask = clickWaitTask = new TaskCompletionSource<bool>();
             
             // The window must be created and shown on the UI thread; Invoke blocks until it is
             // shown, not until it closes.
@@ -60,11 +60,11 @@ namespace WindowsWidgets.WPF.Core.Models.Services
                         // The skin is applied before the result is set, so an awaiter resuming on
                         // true sees the new skin already stored.
                         ExtensionRepository.ApplySingleSkin(extensionIdentifier, viewModel.SelectedSkinExtensionCatalog.GuidIdentifier, viewModel.ResourceColorChooserViewModel.SkinSettings);
-                        clickWaitTask?.TrySetResult(true);
+                        windowWaitTask.TrySetResult(true);
                     }
                     else
                     {
-                        clickWaitTask?.TrySetResult(false);
+                        windowWaitTask.TrySetResult(false);
                     }
                 };
 
@@ -75,9 +75,9 @@ namespace WindowsWidgets.WPF.Core.Models.Services
                 return;
             });
 
-            // Completes when the user confirms or cancels in the window or when CloseDialog is
-            // called.
-            return await clickWaitTask.Task;
+            // Completes when the user confirms or cancels in this window or when CloseDialog is
+            // called while it is the latest.
+            return await windowWaitTask.Task;
         }
     }
 }

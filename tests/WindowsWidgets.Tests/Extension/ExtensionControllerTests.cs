@@ -140,7 +140,7 @@ namespace WindowsWidgets.Tests.Extension
             LauncherContainer.WaitFor(() => clockWidget.Calls.Contains("Exit"));
             Assert.Null(launcher.Instances.FindInstance(clockInstance.Id));
             LauncherContainer.WaitFor(() => otherWidgetServer.Calls.Contains($"ApplySkin {Path.Combine(widgetFolder, "light.xaml")} "));
-            Assert.NotNull(launcher.Instances.FindInstance(otherWidget.Id));
+            Assert.Equal("light", launcher.Instances.FindInstance(otherWidget.Id)?.SkinCatalogId);
         }
 
         [Fact]
