@@ -52,8 +52,8 @@ namespace WindowsWidgets.WPF.Core.Models.IPC
                 var instance = WidgetRepository.GetQuery<IExtensionInstanceQuery>().FindInstance(new Guid(extensionIdentifier));
                 // If no instance is found, instance is null and both lookups compare against null,
                 // so the settings window may receive null catalogs and null skin data.
-                var skinCatalog = AddOnRepository.GetExtensionCatalogs<ISkinExtensionCatalog>().FirstOrDefault(p => ((ICoreExtensionCatalog)p).GuidIdentifier == instance?.SkinCatalogId);
-                var widgetCatalog = AddOnRepository.GetExtensionCatalogs<IWidgetExtensionCatalog>().FirstOrDefault(p => ((ICoreExtensionCatalog)p).GuidIdentifier == instance?.WidgetCatalogId);
+                var skinCatalog = AddOnRepository.GetExtensionCatalogs<ISkinExtensionCatalog>().FirstOrDefault(p => p.GuidIdentifier == instance?.SkinCatalogId);
+                var widgetCatalog = AddOnRepository.GetExtensionCatalogs<IWidgetExtensionCatalog>().FirstOrDefault(p => p.GuidIdentifier == instance?.WidgetCatalogId);
                 WindowService.ShowSkinSettingsWindow(extensionIdentifier, widgetCatalog, skinCatalog, instance?.SkinData);
             }
             catch (Exception e)

@@ -28,7 +28,7 @@ namespace WindowsWidgets.WPF.Core.Models.Repository.Validation
 
         /// <summary>
         /// The list is rebuilt on every read, and the checks are listed in order: the first rejects
-        /// a missing widget catalog, so the later ones can cast and dereference it.
+        /// a missing widget catalog, so the later ones can dereference it.
         /// </summary>
         public override List<ValidationInput> WidgetValidations =>
             new List<ValidationInput>()
@@ -49,14 +49,12 @@ namespace WindowsWidgets.WPF.Core.Models.Repository.Validation
                 {
                     IsValidCondition = (ExtensionInstance ext, ISkinExtensionCatalog skin, IWidgetExtensionCatalog widget) =>
                     {
-                        // The widget catalog is cast to ICoreExtensionCatalog to reach Version and
-                        // DisplayName.
-                        return ((ICoreExtensionCatalog)widget).Version.IsSupportedVersion(CommonConstants.ExtensionVersion);
+                        return widget.Version.IsSupportedVersion(CommonConstants.ExtensionVersion);
                     },
 
                      ErrorMsg = (widget) =>
                      {
-                         return "Could not launch " + ((ICoreExtensionCatalog)widget).DisplayName + ". Unsupported widget version.";
+                         return "Could not launch " + widget.DisplayName + ". Unsupported widget version.";
                      }
                 },
 
@@ -74,7 +72,7 @@ namespace WindowsWidgets.WPF.Core.Models.Repository.Validation
 
                      ErrorMsg = (widget) =>
                      {
-                         return "Could not launch " + ((ICoreExtensionCatalog)widget).DisplayName + ". Exceeded maximum allowed.";
+                         return "Could not launch " + widget.DisplayName + ". Exceeded maximum allowed.";
                      }
                 }
             };
