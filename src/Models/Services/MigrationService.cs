@@ -15,7 +15,7 @@ using Windows.Storage;
 
 namespace WindowsWidgets.WPF.Core.Models.Services
 {
-    public class MigrationService : Standard.Common.Models.Services.Interfaces.IMigrationService
+    public class MigrationService : IMigrationService
     {
         private IUnityContainer UnityContainer { get; set; }
 
@@ -45,26 +45,26 @@ namespace WindowsWidgets.WPF.Core.Models.Services
                 // branch is not taken, and it also needs migratePro. That means a premium request
                 // made before the basic flag flips still goes here only if migratePro makes the
                 // first condition false.
-                if (KeyValueSettingQuery.GetSettingValue($"LoadedBaseWidgets") == "false" && !migratePro)
+                if (KeyValueSettingQuery.GetSettingValue("LoadedBaseWidgets") == "false" && !migratePro)
                 {
                     BeginMigration(false);
                     // The flag is set only after BeginMigration returns. If it throws, the flag
                     // stays "false" and the next call retries. A missing file does not throw,
                     // though, so the flag is still set and that file is never read again.
-                    KeyValueSettingQuery.UpdateSetting($"LoadedBaseWidgets", "true");
+                    KeyValueSettingQuery.UpdateSetting("LoadedBaseWidgets", "true");
                 }
-                else if (KeyValueSettingQuery.GetSettingValue($"LoadedProWidgets") == "false")
+                else if (KeyValueSettingQuery.GetSettingValue("LoadedProWidgets") == "false")
                 {
                     if (migratePro)
                     {
                         BeginMigration(true);
-                        KeyValueSettingQuery.UpdateSetting($"LoadedProWidgets", "true");
+                        KeyValueSettingQuery.UpdateSetting("LoadedProWidgets", "true");
                     }
                 }
             }
             catch (Exception exception)
             {
-                ErrorLogService.LogException(SenderName: $"{nameof(MigrationService)}", Action: $"TryMigrate Pro: { migratePro}", exception);
+                ErrorLogService.LogException(SenderName: nameof(MigrationService), Action: $"TryMigrate Pro: { migratePro}", exception);
             }
         }
 
@@ -81,7 +81,7 @@ namespace WindowsWidgets.WPF.Core.Models.Services
             }
             catch (Exception exception)
             {
-                ErrorLogService.LogException(SenderName: $"{nameof(MigrationService)}", Action: $"Migrate Pro: {migratePro}", exception);
+                ErrorLogService.LogException(SenderName: nameof(MigrationService), Action: $"Migrate Pro: {migratePro}", exception);
             }
         }
 
@@ -98,7 +98,7 @@ namespace WindowsWidgets.WPF.Core.Models.Services
             }
             catch (Exception exception)
             {
-                ErrorLogService.LogException(SenderName: $"{nameof(MigrationService)}", Action: $"{nameof(MigrateNotes)}", exception);
+                ErrorLogService.LogException(SenderName: nameof(MigrationService), Action: nameof(MigrateNotes), exception);
             }
         }
 
