@@ -251,7 +251,7 @@ namespace WindowsWidgets.WPF.Core.Models.Extension
             }
         }
 
-        private async Task ProcessAddOn(AppExtension ext, Action<string, string, BitmapImage> p)
+        private async Task ProcessAddOn(AppExtension ext, Action<string, string, BitmapImage> onAddOnReady)
         {
             // Read before the status check so the folder name uses the app's family name.
             var extensionPackageFamilyName = ext.AppInfo.PackageFamilyName;
@@ -275,7 +275,7 @@ namespace WindowsWidgets.WPF.Core.Models.Extension
                     // are neither copied nor recorded.
                     if (publicFolder != null)
                     {
-                        p(
+                        onAddOnReady(
                             publicFolder.Path,
                             //Make shadow copy paths unique for updating
                             Path.Combine(ShadowCopyPath, string.Concat(extensionPackageFamilyName,

@@ -377,12 +377,12 @@ namespace WindowsWidgets.WPF.Core.Models.Services
         /// The WidgetSaveRepository object is stored as JSON. The skin is chosen here, once per
         /// instance, from the skinType that was read last.
         /// </summary>
-        private void AddExtension(WidgetSaveRepository WidgetSaveRepository, string widgetCatalogId)
+        private void AddExtension(WidgetSaveRepository widgetSaveRepository, string widgetCatalogId)
         {
             ExtensionInstances.Add(SetSkin(new ExtensionInstance
             {
                 WidgetCatalogId = widgetCatalogId,
-                WidgetData = JsonConvert.SerializeObject(WidgetSaveRepository)
+                WidgetData = JsonConvert.SerializeObject(widgetSaveRepository)
             }));
         }
 
@@ -395,7 +395,7 @@ namespace WindowsWidgets.WPF.Core.Models.Services
             // A new Random is created on every call, so instances built close together in time may
             // share a seed and get the same palette. The value only matters for skin types 2 and
             // 4.
-            int randonNo = new Random().Next(1, 10);
+            int randomNumber = new Random().Next(1, 10);
             switch (skinType)
             {
                 // Case 2 draws one of three palettes at random. Next(1, 10) yields 1 to 9, so 3, 6
@@ -403,11 +403,11 @@ namespace WindowsWidgets.WPF.Core.Models.Services
                 // The multiple-of-3 check must come first, or 6 would land in the even branch.
                 case 2:
                     extensionInstance.SkinCatalogId = "8e3329b7-a7f1-4b9c-99dd-c67a7dc9e0ef";
-                    if (randonNo % 3 == 0)
+                    if (randomNumber % 3 == 0)
                     {
                         extensionInstance.SkinData = JsonConvert.SerializeObject(new {Opacity = "0.9", BackgroundColor = "#F6DDCC", PrimaryColor = "#FFFFFF", SecondaryColor = "#FFFFFF" });
                     }
-                    else if (randonNo % 2 == 0)
+                    else if (randomNumber % 2 == 0)
                     {
                         extensionInstance.SkinData = JsonConvert.SerializeObject(new { Opacity = "0.9", BackgroundColor = "#FFFFFF", PrimaryColor = "#FFFFFF", SecondaryColor = "#D1F2EB" });
                     }
@@ -424,11 +424,11 @@ namespace WindowsWidgets.WPF.Core.Models.Services
                 // palette set at full opacity.
                 case 4:
                     extensionInstance.SkinCatalogId = "8e3329b7-a7f1-4b9c-99dd-c67a7dc9e0ef";
-                    if (randonNo % 3 == 0)
+                    if (randomNumber % 3 == 0)
                     {
                         extensionInstance.SkinData = JsonConvert.SerializeObject(new {Opacity = "1", BackgroundColor = "#b2ebf2", PrimaryColor = "#FFFFFF", SecondaryColor = "#FFFFFF" });
                     }
-                    else if (randonNo % 2 == 0)
+                    else if (randomNumber % 2 == 0)
                     {
                         extensionInstance.SkinData = JsonConvert.SerializeObject(new { Opacity = "1", BackgroundColor = "#f8bbd0", PrimaryColor = "#FFFFFF", SecondaryColor = "#f48fb1" });
                     }

@@ -52,7 +52,7 @@ namespace WindowsWidgets.WPF.Core.Models.Repository.Validation
             new ValidationInput() {
                 // Must stay first: the later checks dereference widget without a null check.
                 IsValidCondition = (ExtensionInstance ext, ISkinExtensionCatalog skin, IWidgetExtensionCatalog widget) => widget != null,
-                ErrorMsg = (IWidgetExtensionCatalog ext) => "Widget(s) not found. It may have been uninstalled from your machine."
+                ErrorMsg = (IWidgetExtensionCatalog widget) => "Widget(s) not found. It may have been uninstalled from your machine."
             },
             new ValidationInput() {
                 IsValidCondition = (ExtensionInstance ext, ISkinExtensionCatalog skin, IWidgetExtensionCatalog widget) => widget.Version.IsSupportedVersion(this.CommonConstants.ExtensionVersion),
