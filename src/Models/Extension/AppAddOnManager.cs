@@ -267,7 +267,7 @@ namespace WindowsWidgets.WPF.Core.Models.Extension
 
                     // The logo is requested at 1x1 as the smallest size; the platform picks the
                     // closest logo asset it has.
-                    using var logoStream = (await ext.AppInfo.DisplayInfo.GetLogo(new Size(1, 1)).OpenReadAsync());
+                    using var logoStream = await ext.AppInfo.DisplayInfo.GetLogo(new Size(1, 1)).OpenReadAsync();
                     var logo = new BitmapImage();
                     logo.SetSource(logoStream);
 

@@ -68,9 +68,7 @@ namespace WindowsWidgets.WPF.Core.Models.Services
 
             DialogOpened(title, "MessageDialogUserControl", messageDialogViewModel, messageButton);
             // Completes only when CloseDialog is called; true means confirmed.
-            var confirmed = await clickWaitTask.Task;
-
-            return confirmed;
+            return await clickWaitTask.Task;
         }
 
         public async Task<bool> ShowCustomDialogAsync(string pageName, IFullDialogControlViewModel controlViewModel, MessageButton messageButton)
@@ -86,9 +84,7 @@ namespace WindowsWidgets.WPF.Core.Models.Services
             clickWaitTask = new TaskCompletionSource<bool>();
 
             DialogOpened(title, pageName, controlViewModel, messageButton);
-            var confirmed = await clickWaitTask.Task;
-
-            return confirmed;
+            return await clickWaitTask.Task;
         }
 
     }
